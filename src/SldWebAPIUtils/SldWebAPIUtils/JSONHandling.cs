@@ -439,8 +439,8 @@ namespace SldWebAPIUtils.JSONHandling
         {
             // Initialize to "FAILED".
             string strResultStatus = "FAILED";
-            TryGetValueFromResponse(responseJSON, Keys.Member, Keys.Id, Keys.Status, out strJobId, out strResultStatus);
-            return strResultStatus;
+            TryGetValueFromResponse(responseJSON, Keys.Member, Keys.Id, Keys.Status, out strJobId, out string status);
+            return status ?? strResultStatus;
         }
 
         public static bool GetRepresentationId(string responseJSON, ref string strRepId, ref string strType)

@@ -107,7 +107,7 @@ namespace SldWebAPIUtils
 
             switch (option)
             {
-                case eLoginInfoOptions.Cas:
+                case eLoginInfoOptions.CASCookies:
                     val = loginManager.getCASCookie();
                     break;
                 case eLoginInfoOptions.PlatformURL:
@@ -116,7 +116,7 @@ namespace SldWebAPIUtils
                 case eLoginInfoOptions.PassportURL:
                     val = loginManager.getPassportURL();
                     break;
-                case eLoginInfoOptions.TenantId:
+                case eLoginInfoOptions.TenantID:
                     val = loginManager.getTenantId();
                     break;
                 case eLoginInfoOptions.SpaceURL:

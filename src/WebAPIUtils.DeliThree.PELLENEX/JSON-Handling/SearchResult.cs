@@ -9,6 +9,7 @@ namespace SldWebAPIUtils.JSONHandling
 
     public class Attribute
     {
+        public string Name { get; set; }
         public string Type { get; set; }
         public string Value { get; set; }
     }
