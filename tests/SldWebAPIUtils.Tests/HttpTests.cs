@@ -90,6 +90,7 @@ namespace SldWebAPIUtils.Tests
 
             server.Status = 500;
             Assert.False(client.Download3dScript(server.Url + "fcs", "T1", fileName, ref output));
+            Assert.False(client.Download3dScript("http://127.0.0.1:" + TestServer.FreePort() + "/fcs", "T1", fileName, ref output));
         }
 
         [Fact]

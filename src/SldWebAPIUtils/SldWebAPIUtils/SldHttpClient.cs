@@ -180,7 +180,7 @@ namespace SldWebAPIUtils
                     }
                 }
             }
-            catch (WebException wx)
+            catch (Exception wx)
             {
                 Console.WriteLine(wx.Message);
             }
