@@ -171,10 +171,10 @@ namespace SldWebAPIUtils.JSONHandling
                     Dictionary<string, object> root = js.DeserializeObject(responseJSON) as Dictionary<string, object>;
 
                     // Look for the url
-                    object tenantObj;
-                    if (root != null && root.TryGetValue("x3ds_service_redirect_url", out tenantObj))
+                    object urlObj;
+                    if (root != null && root.TryGetValue("x3ds_service_redirect_url", out urlObj))
                     {
-                        string urlStr = tenantObj as string;
+                        string urlStr = urlObj as string;
 
                         if (urlStr != null)
                         {
@@ -202,10 +202,10 @@ namespace SldWebAPIUtils.JSONHandling
                     Dictionary<string, object> root = js.DeserializeObject(responseJSON) as Dictionary<string, object>;
 
                     // Look for the sharebylink value
-                    object tenantObj;
-                    if (root != null && root.TryGetValue("sharebylink", out tenantObj))
+                    object shareByLinkObj;
+                    if (root != null && root.TryGetValue("sharebylink", out shareByLinkObj))
                     {
-                        string boolStr = tenantObj as string;
+                        string boolStr = shareByLinkObj as string;
 
                         if (boolStr != null)
                         {
@@ -231,25 +231,25 @@ namespace SldWebAPIUtils.JSONHandling
                     Dictionary<string, object> root = js.DeserializeObject(responseJSON) as Dictionary<string, object>;
 
                     // Look for the items
-                    object tenantObj;
-                    if (root != null && root.TryGetValue("items", out tenantObj))
+                    object itemsObj;
+                    if (root != null && root.TryGetValue("items", out itemsObj))
                     {
-                        var itemsArr = tenantObj as object[];
+                        var itemsArr = itemsObj as object[];
 
                         if (itemsArr != null && itemsArr.Length > 0)
                         {
-                            foreach (Dictionary<string, object> aObj in itemsArr)
+                            foreach (Dictionary<string, object> item in itemsArr)
                             {
                                 object title;
-                                aObj.TryGetValue("title", out title);
+                                item.TryGetValue("title", out title);
                                 titles.Add(title as string);
 
                                 object type;
-                                aObj.TryGetValue("type", out type);
+                                item.TryGetValue("type", out type);
                                 types.Add(type as string);
 
                                 object id;
-                                aObj.TryGetValue("id", out id);
+                                item.TryGetValue("id", out id);
                                 ids.Add(id as string);
                             }
                             return true;
@@ -274,10 +274,10 @@ namespace SldWebAPIUtils.JSONHandling
                     Dictionary<string, object> root = js.DeserializeObject(responseJSON) as Dictionary<string, object>;
 
                     // Look for the id
-                    object tenantObj;
-                    if (root != null && root.TryGetValue("id", out tenantObj))
+                    object idObj;
+                    if (root != null && root.TryGetValue("id", out idObj))
                     {
-                        string idStr = tenantObj as string;
+                        string idStr = idObj as string;
 
                         if (idStr != null)
                         {
@@ -379,21 +379,21 @@ namespace SldWebAPIUtils.JSONHandling
 
         public static string GetCSRFToken(string json, string contentName)
         {
-            string accessToken = string.Empty;
+            string csrfToken = string.Empty;
             try
             {
                 JavaScriptSerializer js = new JavaScriptSerializer();
                 Dictionary<string, object> root = js.DeserializeObject(json) as Dictionary<string, object>;
                 // Look for the csrf token
-                object securityContextObj;
-                if (root != null && root.TryGetValue("csrf", out securityContextObj))
+                object csrfObj;
+                if (root != null && root.TryGetValue("csrf", out csrfObj))
                 {
-                    Dictionary<string, object> securityContext = securityContextObj as Dictionary<string, object>;
+                    Dictionary<string, object> csrf = csrfObj as Dictionary<string, object>;
 
                     object tokenVal;
-                    if (securityContext != null && securityContext.TryGetValue(contentName, out tokenVal))
+                    if (csrf != null && csrf.TryGetValue(contentName, out tokenVal))
                     {
-                        accessToken = tokenVal.ToString();
+                        csrfToken = tokenVal.ToString();
                     }
 
                 }
@@ -402,7 +402,7 @@ namespace SldWebAPIUtils.JSONHandling
             {
                 Logger.Log("\nException in GetCSRFToken");
             }
-            return accessToken;
+            return csrfToken;
         }
 
         public static string GetSecurityContext(string json)
@@ -461,11 +461,11 @@ namespace SldWebAPIUtils.JSONHandling
             try
             {
                 Dictionary<string, object> root = Serializer.DeserializeObject(responseJSON) as Dictionary<string, object>;
-                if (root != null && root.TryGetValue(key, out var tenantObj))
+                if (root != null && root.TryGetValue(key, out var itemsObj))
                 {
-                    if (tenantObj is object[] memberObj && memberObj.Length > 0)
+                    if (itemsObj is object[] items && items.Length > 0)
                     {
-                        foreach (var item in memberObj)
+                        foreach (var item in items)
                         {
                             var member = item as Dictionary<string, object>;
 
@@ -503,11 +503,11 @@ namespace SldWebAPIUtils.JSONHandling
             try
             {
                 Dictionary<string, object> root = Serializer.DeserializeObject(responseJSON) as Dictionary<string, object>;
-                if (root != null && root.TryGetValue(Keys.Member, out var tenantObj))
+                if (root != null && root.TryGetValue(Keys.Member, out var membersObj))
                 {
-                    if (tenantObj is object[] memberObj && memberObj.Length > 0)
+                    if (membersObj is object[] members && members.Length > 0)
                     {
-                        foreach (var item in memberObj)
+                        foreach (var item in members)
                         {
                             var member = item as Dictionary<string, object>;
                             if (member.TryGetValue(Keys.DerivedOutputRule, out var derivedOutputRuleObj))

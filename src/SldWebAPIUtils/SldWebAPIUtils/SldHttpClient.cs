@@ -180,9 +180,9 @@ namespace SldWebAPIUtils
                     }
                 }
             }
-            catch (Exception wx)
+            catch (Exception ex)
             {
-                Console.WriteLine(wx.Message);
+                Console.WriteLine(ex.Message);
             }
 
             return bOut;
