@@ -155,8 +155,7 @@ namespace SldWebAPIUtils.JSONHandling
             MySessionPreference sessionPref = new MySessionPreference();
             sessionPref.repositories = new MSRepository[] { repository };
             JavaScriptSerializer serializer = new JavaScriptSerializer();
-            string jsonResult = serializer.Serialize(sessionPref);
-            return jsonResult;
+            return serializer.Serialize(sessionPref);
         }
 
         public static string ExtractRedirectUrl(string responseJSON)
@@ -165,8 +164,6 @@ namespace SldWebAPIUtils.JSONHandling
             {
                 try
                 {
-                    // Assuming JavaScriptSerializer is properly configured and added
-                    // to the dependencies, as done above.
                     JavaScriptSerializer js = new JavaScriptSerializer();
                     Dictionary<string, object> root = js.DeserializeObject(responseJSON) as Dictionary<string, object>;
 
@@ -420,8 +417,8 @@ namespace SldWebAPIUtils.JSONHandling
             var token = string.Empty;
             try
             {
-                Dictionary<string, string> dictionaryRoot = JSONUtils.Serializer.Deserialize<Dictionary<string, string>>(json);
-                token = dictionaryRoot[tokenKey]?.ToString();
+                Dictionary<string, string> dictionaryRoot = Serializer.Deserialize<Dictionary<string, string>>(json);
+                token = dictionaryRoot[tokenKey];
             }
             catch (Exception e)
             {
@@ -566,7 +563,6 @@ namespace SldWebAPIUtils.JSONHandling
                     foreach (var result in root.Results)
                     {
                         string d6wResourceId = "";
-                        string d6wTitleId = "";
                         string d6wVersion = "";
                         string d6wStatus = "";
                         string d6wContext = "";
@@ -590,7 +586,7 @@ namespace SldWebAPIUtils.JSONHandling
                                     d6wContext = attr.Value;
                                     break;
                                 case "ds6w:what/ds6w:status":
-                                    // Action: Fill status with the found value if available
+                                    // Fill status with the found value if available
                                     if (!string.IsNullOrEmpty(attr.Value) &&
                                         workCtxDict.TryGetValue(attr.Value, out var mapped))
                                     {

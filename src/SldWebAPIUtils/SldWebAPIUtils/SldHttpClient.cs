@@ -58,7 +58,6 @@ namespace SldWebAPIUtils
 
         public string makeRequest(SldHttpRequest sldHttpRequest, out int responseCode, out string errInfo)
         {
-            string responseStr = string.Empty;
             responseCode = 0;
             errInfo = string.Empty;
 
@@ -66,7 +65,7 @@ namespace SldWebAPIUtils
             {
                 return makePostRequest(sldHttpRequest, out responseCode, out errInfo);
             }
-            return responseStr;
+            return string.Empty;
         }
 
         protected string makePostRequest(SldHttpRequest sldHttpRequest, out int responseCode, out string errInfo)
@@ -142,18 +141,16 @@ namespace SldWebAPIUtils
             try
             {
                 string finalPath = "";
-                string sFileName = strTicket;
-                string sUrl = strTicketUrl;
                 string sTargetfolder = System.IO.Path.GetTempPath();
                 if (string.IsNullOrEmpty(sTargetfolder))
                     finalPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), strFileName + ".json");
                 else
                     finalPath = System.IO.Path.Combine(sTargetfolder, strFileName + ".json");
 
-                Uri url = new Uri(sUrl);
+                Uri url = new Uri(strTicketUrl);
                 var dict = new Dictionary<string, string>
                 {
-                    { "__fcs__jobTicket", sFileName },
+                    { "__fcs__jobTicket", strTicket },
                     { "attachment", "true" }
                 };
 
