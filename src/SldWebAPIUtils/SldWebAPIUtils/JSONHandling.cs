@@ -87,7 +87,7 @@ namespace SldWebAPIUtils.JSONHandling
                                 {
                                     Dictionary<string, object> service = serviceObj as Dictionary<string, object>;
                                     object urlObj;
-                                    if (service != null && service.TryGetValue("url", out urlObj))
+                                    if (service != null && service.TryGetValue(Keys.Url, out urlObj))
                                     {
                                         string urlStr = urlObj as string;
                                         if (urlStr != null)
@@ -238,15 +238,15 @@ namespace SldWebAPIUtils.JSONHandling
                             foreach (Dictionary<string, object> item in itemsArr)
                             {
                                 object title;
-                                item.TryGetValue("title", out title);
+                                item.TryGetValue(Keys.Title, out title);
                                 titles.Add(title as string);
 
                                 object type;
-                                item.TryGetValue("type", out type);
+                                item.TryGetValue(Keys.Type, out type);
                                 types.Add(type as string);
 
                                 object id;
-                                item.TryGetValue("id", out id);
+                                item.TryGetValue(Keys.Id, out id);
                                 ids.Add(id as string);
                             }
                             return true;
@@ -272,7 +272,7 @@ namespace SldWebAPIUtils.JSONHandling
 
                     // Look for the id
                     object idObj;
-                    if (root != null && root.TryGetValue("id", out idObj))
+                    if (root != null && root.TryGetValue(Keys.Id, out idObj))
                     {
                         string idStr = idObj as string;
 
@@ -304,7 +304,7 @@ namespace SldWebAPIUtils.JSONHandling
                     object ticketObj;
                     object jobTicketObj;
                     object actionObj;
-                    if (root != null && root.TryGetValue("ticket", out ticketObj) && ticketObj is string && root.TryGetValue("jobticket", out jobTicketObj) && jobTicketObj is string && root.TryGetValue("actionurl", out actionObj) && actionObj is string)
+                    if (root != null && root.TryGetValue(Keys.Ticket, out ticketObj) && ticketObj is string && root.TryGetValue(Keys.JobTicket, out jobTicketObj) && jobTicketObj is string && root.TryGetValue(Keys.ActionUrl, out actionObj) && actionObj is string)
                     {
                         ticket = ticketObj as string;
                         jobTicket = jobTicketObj as string;
@@ -354,7 +354,7 @@ namespace SldWebAPIUtils.JSONHandling
 
                 // Look for the result
                 object resultObj;
-                if (root != null && root.TryGetValue("result", out resultObj))
+                if (root != null && root.TryGetValue(Keys.Result, out resultObj))
                 {
                     Dictionary<string, object> resultDict = resultObj as Dictionary<string, object>;
 
@@ -383,7 +383,7 @@ namespace SldWebAPIUtils.JSONHandling
                 Dictionary<string, object> root = js.DeserializeObject(json) as Dictionary<string, object>;
                 // Look for the csrf token
                 object csrfObj;
-                if (root != null && root.TryGetValue("csrf", out csrfObj))
+                if (root != null && root.TryGetValue(Keys.CSRF, out csrfObj))
                 {
                     Dictionary<string, object> csrf = csrfObj as Dictionary<string, object>;
 
